@@ -54,6 +54,7 @@ public class Ballz : MonoBehaviour
         bonusManager = gameObject.GetComponent<BonusManager>();
         roundManager = gameObject.GetComponent<RoundManager>();
         continueManager = ContinueManager.manager;
+        StateManager.instance.StartGame();
         PrepareColors();
         // A saved, unfinished level is rebuilt from StateManager instead of starting a fresh
         // round, and the tutorial is hidden.
