@@ -214,6 +214,10 @@ internal sealed class Game
         {
             sb.Append(" timer ").Append(scene.timer.text);
         }
+        if (scene.adModal.activeSelf)
+        {
+            sb.Append(" \"").Append(scene.adName.text).Append(": ").Append(scene.adDesc.text).Append('"');
+        }
         if (scene.toastModal.activeSelf)
         {
             sb.Append(" \"").Append(scene.toastText.text).Append('"');

@@ -144,7 +144,7 @@ public class AdsController : MonoBehaviour {
 
     private void SendStatReport(int stat, Ad ad) {
 
-        string url = HOST_URL + GET_ADS_PATH;
+        string url = HOST_URL + REPORT_STAT_PATH;
         WWWForm form = new WWWForm();
         int platform = getPlatform();
 

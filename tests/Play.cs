@@ -49,7 +49,7 @@ public abstract class Play : IDisposable
         game.Frames(0.5f);
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Directory.Delete(dir, true);
     }
