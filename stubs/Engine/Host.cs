@@ -175,11 +175,7 @@ namespace EngineStub
                 }
                 try
                 {
-                    object result = m.Invoke(c, count == 0 ? null : new[] { arg });
-                    if (result is System.Collections.IEnumerator routine)
-                    {
-                        ((MonoBehaviour)c).StartCoroutine(routine);
-                    }
+                    m.Invoke(c, count == 0 ? null : new[] { arg });
                 }
                 catch (TargetInvocationException e)
                 {
