@@ -138,10 +138,6 @@ public class BallsManager : MonoBehaviour
     {
         Vector3 pos = ballGroup.transform.position;
         ballGroup.transform.position = new Vector3(b.x, pos.y, pos.z);
-        for (int i = 0; i < balls.Count; i++)
-        {
-            balls[i].transform.position = ballGroup.transform.position;
-        }
         AddBalls(b.count - ballzCount);
     }
 

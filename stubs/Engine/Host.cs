@@ -1,5 +1,5 @@
 // Stand-in for the engine's player loop: scene loading, Awake/Start/Update/OnGUI, coroutines, the
-// end-of-frame Destroy and the records (log, URLs, events, scene) that the host prints.
+// end-of-frame Destroy and the records (URLs, events, scene); the log is printed.
 // Only the host (example/, tests/) calls it.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ namespace EngineStub
         internal static readonly List<Component> components = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
-        internal static readonly List<string> log = new List<string>();
         internal static readonly List<string> urls = new List<string>();
         internal static readonly List<string> events = new List<string>();
         internal static int? scene;
@@ -37,7 +36,6 @@ namespace EngineStub
             components.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
-            log.Clear();
             urls.Clear();
             events.Clear();
             scene = null;
@@ -208,7 +206,6 @@ namespace EngineStub
 
         internal static void Log(string line)
         {
-            log.Add(line);
             print?.Invoke(line);
         }
 
