@@ -190,11 +190,13 @@ public class BonusManager : MonoBehaviour
     /// </summary>
     public void Restore(Bonus[] bonuses)
     {
+        tmp = new List<GameObject>();
         for(int i = 0; i < bonuses.Length; i++)
         {
             RestoreBonus(bonuses[i]);
         }
         bonusCount = bonuses.Length;
+        lastRoundCnt = tmp.Count;
     }
 
     public void RestoreBonus(Bonus b)
@@ -206,6 +208,11 @@ public class BonusManager : MonoBehaviour
         bonus.transform.position = new Vector3(b.x, height - heightCnt, 1);
         bonus.GetComponent<BonusScript>().SetRow((int)b.row);
         bonuses.Add(bonus);
+        // Row 1 is the newest row, which ReleaseReward keeps.
+        if (b.row == 1)
+        {
+            tmp.Add(bonus);
+        }
     }
 
     /// <summary>

@@ -124,11 +124,13 @@ public class BoxesManager : MonoBehaviour
 
 	public void Restore(Box[] boxes)
 	{
+		tmp = new List<GameObject>();
 		for (int i = 0; i < boxes.Length; i++)
 		{
 			RestoreBox(boxes[i]);
 		}
 		boxesCount = boxes.Length;
+		lastRoundCnt = tmp.Count;
 	}
 
 	public void RestoreBox(Box b)
@@ -148,6 +150,11 @@ public class BoxesManager : MonoBehaviour
 
 		temp.GetComponent<BoxScript>().SetRow((int)b.row);
 		boxes.Add(temp);
+		// Row 1 is the newest row, which ReleaseReward keeps.
+		if (b.row == 1)
+		{
+			tmp.Add(temp);
+		}
 	}
 
 	public void CollectTotal()

@@ -97,12 +97,13 @@ public class PlayTests : Play
         Assert.Equal(1, Time.timeScale);
     }
 
-    private void SaveLevel(int round)
+    /// <summary>A saved game: a box of column 2 on the row given, older than the boxes given.</summary>
+    private void SaveLevel(int round, int row = 2, BonusManager.Bonus[] bonuses = null, params BoxesManager.Box[] boxes)
     {
         StateManager.State s = new StateManager.State(0);
         RoundManager.Level level = new RoundManager.Level { currentRound = round, currentBalls = 3, currentHealth = round };
         level.steps = new[] { new RoundManager.Step(true, false), new RoundManager.Step(false, false), new RoundManager.Step(false, false) };
-        s.Update(level, new[] { new BoxesManager.Box(-67.5f, 2, 40) }, new BonusManager.Bonus[0], new BallsManager.Ball(3, 50));
+        s.Update(level, boxes.Prepend(new BoxesManager.Box(-67.5f, row, 40)).ToArray(), bonuses ?? new BonusManager.Bonus[0], new BallsManager.Ball(3, 50));
         File.WriteAllText(Path.Combine(dir, "stateInfo.dat"), JsonUtility.ToJson(s));
     }
 
@@ -156,6 +157,22 @@ public class PlayTests : Play
         PlayToDeadLine();
         Assert.Equal(3, Host.scene);
         Assert.False(game.scene.continuePanel.activeSelf || AdNetwork.Ads.bannerShown);
+    }
+
+    [Fact]
+    public void RestoredGameAtTheDeadLineContinuesWithItsNewestRow()
+    {
+        SaveLevel(30, 8, new[] { new BonusManager.Bonus(67.5f, 2), new BonusManager.Bonus(135, 1) }, new BoxesManager.Box(0, 1, 31));
+        Start();
+        Assert.True(game.scene.continuePanel.activeSelf);
+        game.Send("ContinueManager", "Continue", null);
+        game.Frames(0.1f);
+        Assert.Equal(0, Assert.Single(Boxes()).GetBox().x);
+        Assert.Equal(135, Assert.Single(BonusManager.instance.GetBonuses()).x);
+        Assert.Equal(13, BallsManager.instance.ballzCount);
+        game.Shoot(0, 300);
+        game.Land();
+        Assert.Equal("31", game.scene.score.text);
     }
 
     [Fact]
