@@ -200,17 +200,18 @@ internal sealed class Game
             sb.Append(' ').Append(Column(b.x)).Append(':').Append(b.row).Append(':').Append(b.health);
         }
         sb.Append(" | bonuses");
-        foreach (BonusManager.Bonus b in BonusManager.instance.GetBonuses())
+        // Once another scene is loaded, the game scene's objects are gone.
+        foreach (BonusManager.Bonus b in scene.ballz == null ? new BonusManager.Bonus[0] : BonusManager.instance.GetBonuses())
         {
             sb.Append(' ').Append(Column(b.x)).Append(':').Append(b.row);
         }
         sb.Append(" caught ").Append(BonusManager.instance.waitBonusCount).Append(" |");
         GameObject[] shown = { scene.tutorialPanel, scene.pausePanel, scene.continuePanel, scene.rateModal, scene.shareModal, scene.adModal, scene.toastModal, scene.shake, scene.doubleSpeed, scene.magnet };
-        foreach (GameObject go in shown.Where(g => g.activeSelf))
+        foreach (GameObject go in shown.Where(g => g != null && g.activeSelf))
         {
             sb.Append(' ').Append(go.name);
         }
-        if (scene.continuePanel.activeSelf)
+        if (scene.continuePanel != null && scene.continuePanel.activeSelf)
         {
             sb.Append(" timer ").Append(scene.timer.text);
         }

@@ -49,10 +49,13 @@ internal sealed class Scene
 
     private void Build()
     {
-        Make("GameController").AddComponent<GameController>();
+        // What outlives the game scene hangs on the objects kept (DontDestroyOnLoad): the ads on
+        // GameController's, the panel and the modals under ModalController's.
+        GameObject controller = Make("GameController");
+        controller.AddComponent<GameController>();
         Make("StateManager").AddComponent<StateManager>();
         Make("AchieveController").AddComponent<AchieveController>();
-        Make("AdsController").AddComponent<AdsController>();
+        controller.AddComponent<AdsController>();
         Make("IAPController").AddComponent<IAPController>();
         BuildModals();
         GameObject sound = Make("SoundController");
@@ -134,14 +137,14 @@ internal sealed class Scene
     {
         GameObject modals = Make("ModalController");
         ModalController mc = modals.AddComponent<ModalController>();
-        panel = mc.panel = Make("Panel", null, false);
-        rateModal = mc.rateModal = Make("RateModal", null, false);
+        panel = mc.panel = Make("Panel", modals, false);
+        rateModal = mc.rateModal = Make("RateModal", modals, false);
         rateModal.AddComponent<RateScript>();
-        shareModal = mc.shareModal = Make("ShareModal", null, false);
+        shareModal = mc.shareModal = Make("ShareModal", modals, false);
         shareModal.AddComponent<ShareScript>();
-        toastModal = mc.toastModal = Make("ToastModal", null, false);
+        toastModal = mc.toastModal = Make("ToastModal", modals, false);
         toastText = toastModal.AddComponent<ToastScript>().toastText = MakeText("ToastText", toastModal);
-        adModal = mc.adModal = Make("AdModal", null, false);
+        adModal = mc.adModal = Make("AdModal", modals, false);
         adModal.AddComponent<Image>();
         AdScript ad = adModal.AddComponent<AdScript>();
         ad.topClose = Make("TopClose", adModal, false);

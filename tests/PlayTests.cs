@@ -143,6 +143,7 @@ public class PlayTests : Play
     [Fact]
     public void DeadLineOffersOneContinueThenEndsTheGame()
     {
+        SaveLevel(30, 7);
         Start();
         PlayToDeadLine();
         Assert.False(Ballz.instance.isGame);
@@ -152,11 +153,16 @@ public class PlayTests : Play
         Assert.False(game.scene.continuePanel.activeSelf);
         Assert.All(Boxes(), b => Assert.Equal(1, b.GetBox().row));
         Assert.All(BonusManager.instance.GetBonuses(), b => Assert.Equal(1, b.row));
-        Assert.Equal(11, BallsManager.instance.ballzCount);
+        Assert.Equal(13, BallsManager.instance.ballzCount);
         Assert.True(Ballz.instance.canStart);
         PlayToDeadLine();
         Assert.Equal(3, Host.scene);
-        Assert.False(game.scene.continuePanel.activeSelf || AdNetwork.Ads.bannerShown);
+        Assert.False(AdNetwork.Ads.bannerShown);
+        game.Frames(1);
+        Assert.True(game.scene.ballz == null && game.scene.continuePanel == null);
+        Assert.Contains("\"needRestore\":false", File.ReadAllText(Path.Combine(dir, "stateInfo.dat")));
+        Start();
+        Assert.Equal("1", game.scene.score.text);
     }
 
     [Fact]

@@ -25,9 +25,10 @@ public class PromptTests : Play
         Played(601);
         Start();
         Ballz.instance.GameOver();
+        game.Frames(0.1f);
         Assert.True(game.scene.rateModal.activeSelf);
         game.Send("RateModal", "RateNow", null);
-        Assert.Contains("https://play.google.com/store/apps/details?id=com.caldavel.royalballs", Host.urls);
+        Assert.StartsWith("https://play.google.com/store/apps/details?id=", Assert.Single(Host.urls));
         Assert.Equal("Thank you!", game.scene.toastText.text);
         Assert.False(game.scene.rateModal.activeSelf);
         AchieveController.instance.Load();

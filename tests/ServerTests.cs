@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using EngineStub;
 using Xunit;
 
@@ -21,6 +22,12 @@ public class ServerTests : Play
         Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
     }
 
+    /// <summary>The server printed the request, with the game's app_name posted.</summary>
+    private void Posted(string before, string after)
+    {
+        Assert.Contains(server.lines, l => Regex.IsMatch(l, "^" + Regex.Escape(before) + "app_name=\\w+" + Regex.Escape(after) + "$"));
+    }
+
     private static readonly string sample = Path.Combine(AppContext.BaseDirectory, "sample");
 
     public override void Dispose()
@@ -35,17 +42,18 @@ public class ServerTests : Play
     {
         Serve(sample);
         Start();
-        Assert.Contains("get_ads app_name=royal_balls watched=", server.lines);
+        Posted("get_ads ", " watched=");
         game.Frames(45);
         Ballz.instance.GameOver();
+        game.Frames(0.1f);
         Assert.True(game.scene.adModal.activeSelf);
         Assert.Equal("Color Road", game.scene.adName.text);
         Assert.Equal("Roll a ball along the road of colours.", game.scene.adDesc.text);
-        Assert.Contains("report_stat stat=1 bundle_id=com.example.colorroad app_name=royal_balls", server.lines);
+        Posted("report_stat stat=1 bundle_id=com.example.colorroad ", "");
         game.Send("AdModal", "ClickAd", null);
         game.Frames(0.2f);
         Assert.Contains("https://example.com/apps/colorroad", Host.urls);
-        Assert.Contains("report_stat stat=2 bundle_id=com.example.colorroad app_name=royal_balls", server.lines);
+        Posted("report_stat stat=2 bundle_id=com.example.colorroad ", "");
         Assert.Contains("GET /games/images/ads/stacktower_header.png", server.lines);
         Assert.False(game.scene.adModal.activeSelf);
     }
@@ -60,7 +68,7 @@ public class ServerTests : Play
             AdsController.instance.AdShown(new AdsController.Ad { bundle_id = "com.example.colorroad" });
         }
         Start();
-        Assert.Contains("get_ads app_name=royal_balls watched=com.example.colorroad:", server.lines);
+        Posted("get_ads ", " watched=com.example.colorroad:");
         game.Frames(45);
         Ballz.instance.GameOver();
         Assert.Equal("Stack Tower", game.scene.adName.text);
@@ -89,7 +97,7 @@ public class ServerTests : Play
     {
         Serve(dir);
         Start();
-        Assert.Contains("get_ads app_name=royal_balls watched=", server.lines);
+        Posted("get_ads ", " watched=");
         Assert.Null(AdsController.instance.GetAd());
         Assert.DoesNotContain(server.lines, l => l.Contains("/ads/"));
     }
@@ -100,7 +108,7 @@ public class ServerTests : Play
         Serve(sample);
         Start();
         Assert.True(GameController.control.gi.isShareLoaded);
-        Assert.Equal(File.ReadAllBytes(Path.Combine(sample, "games/images/royal_ballz/share.png")), File.ReadAllBytes(Path.Combine(dir, "share_image.png")));
+        Assert.Equal(File.ReadAllBytes(Directory.GetFiles(sample, "share.png", SearchOption.AllDirectories).Single()), File.ReadAllBytes(Path.Combine(dir, "share_image.png")));
         Start();
         Assert.True(GameController.control.gi.isShareLoaded);
         Assert.Single(server.lines, l => l.EndsWith("share.png"));

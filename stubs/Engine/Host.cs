@@ -19,6 +19,7 @@ namespace EngineStub
         internal static readonly List<string> events = new List<string>();
         internal static int? scene;
         internal static bool loading;
+        internal static bool sceneLoad;
         internal static Action<string> print = Console.WriteLine;
 
         /// <summary>Ends every object, records and time, and starts loading a new scene.</summary>
@@ -39,6 +40,7 @@ namespace EngineStub
             urls.Clear();
             events.Clear();
             scene = null;
+            sceneLoad = false;
             Time.Reset();
             Input.Set(false, false, false, Vector3.zero);
             AdNetwork.Ads.Reset();
@@ -102,6 +104,18 @@ namespace EngineStub
                 End(o);
             }
             destroyQueue.Clear();
+            if (sceneLoad)
+            {
+                // The scene loaded brings no objects of its own: the old one's end, but for those kept.
+                sceneLoad = false;
+                foreach (GameObject go in objects.ToArray())
+                {
+                    if (!go.kept && go.transform.parentTransform == null)
+                    {
+                        End(go);
+                    }
+                }
+            }
         }
 
         private static bool Live(Component c)

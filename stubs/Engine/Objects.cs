@@ -46,9 +46,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>No other scene is ever loaded, so every object stays.</summary>
+        /// <summary>The object, with its children, outlives the scene loads.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
+            ((GameObject)target).kept = true;
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -61,6 +62,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true;
+        internal bool kept;
         public string tag = "Untagged";
 
         public GameObject(string name)

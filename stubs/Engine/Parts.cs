@@ -285,12 +285,14 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.SceneManagement
 {
-    /// <summary>Scenes are not written: the load is recorded and printed.</summary>
+    /// <summary>Scenes are not written: the load is recorded and printed, and at the end of the frame
+    /// the old scene's objects end, but for those kept.</summary>
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex)
         {
             Host.scene = sceneBuildIndex;
+            Host.sceneLoad = true;
             Host.print?.Invoke("LoadScene " + sceneBuildIndex);
         }
     }
