@@ -99,23 +99,17 @@ namespace EngineStub
                     Call(c, "OnGUI", null);
                 }
             }
+            if (sceneLoad)
+            {
+                // The scene loaded brings no objects of its own: the old one's end, but for those kept.
+                sceneLoad = false;
+                destroyQueue.AddRange(objects.FindAll(go => !go.kept && go.transform.parentTransform == null));
+            }
             foreach (Object o in destroyQueue.ToArray())
             {
                 End(o);
             }
             destroyQueue.Clear();
-            if (sceneLoad)
-            {
-                // The scene loaded brings no objects of its own: the old one's end, but for those kept.
-                sceneLoad = false;
-                foreach (GameObject go in objects.ToArray())
-                {
-                    if (!go.kept && go.transform.parentTransform == null)
-                    {
-                        End(go);
-                    }
-                }
-            }
         }
 
         private static bool Live(Component c)
