@@ -80,15 +80,16 @@ public sealed class GameServer
                 string watched = form["watched"] ?? "";
                 Print("get_ads app_name=" + form["app_name"] + " watched=" + watched);
                 string file = Path.Combine(folder, "ads.json");
+                bool listed = File.Exists(file);
                 JsonArray ads = new JsonArray();
-                foreach (JsonNode ad in File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)).AsArray() : new JsonArray())
+                foreach (JsonNode ad in listed ? JsonNode.Parse(File.ReadAllText(file)).AsArray() : new JsonArray())
                 {
                     if (!watched.Split(':').Contains((string)ad["bundle_id"]))
                     {
                         ads.Add(ad.DeepClone());
                     }
                 }
-                body = Encoding.UTF8.GetBytes(new JsonObject { ["status"] = File.Exists(file) ? "ok" : "error", ["ads"] = ads }.ToJsonString());
+                body = Encoding.UTF8.GetBytes(new JsonObject { ["status"] = listed ? "ok" : "error", ["ads"] = ads }.ToJsonString());
             }
             else
             {
