@@ -1,7 +1,8 @@
 // Stand-in for the game's server: a small HTTP program on 127.0.0.1 serving a folder.
 // POST games/get_ads.php answers {"status":"ok","ads":[...]} from the folder's ads.json, leaving out
 // the bundle ids in the posted `watched` list (an error status when there is no ads file);
-// POST games/report_stat.php prints the stat and answers ok; a GET sends the file at its path.
+// POST games/report_stat.php prints the stat and answers ok; a GET sends the file at its path, or else
+// the file of that name at the folder's top (the share image sits there: its path names the game).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -101,6 +102,10 @@ public sealed class GameServer
         {
             string file = Path.GetFullPath(Path.Combine(folder, path.TrimStart('/')));
             Print("GET " + path);
+            if (!File.Exists(file))
+            {
+                file = Path.Combine(folder, Path.GetFileName(path));
+            }
             if (!File.Exists(file))
             {
                 context.Response.StatusCode = 404;
