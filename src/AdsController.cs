@@ -242,6 +242,9 @@ public class AdsController : MonoBehaviour {
 
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null) {
+            yield break;
+        }
 
         Texture2D texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.DXT1, false);
         www.LoadImageIntoTexture(texture);

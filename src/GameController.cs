@@ -32,6 +32,9 @@ public class GameController : MonoBehaviour {
         if (!gi.isShareLoaded) {
             WWW www = new WWW("http://elvavan.example/games/images/royal_ballz/share.png");
             yield return www;
+            if (www.error != null) {
+                yield break;
+            }
             Texture2D texture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.RGB24, false);
             www.LoadImageIntoTexture(texture);
             www.Dispose();

@@ -152,6 +152,9 @@ namespace UnityEngine
     {
         private byte[] png;
 
+        /// <summary>The engine's small placeholder for data that is no image: here a blank 8x8 PNG.</summary>
+        internal static readonly byte[] placeholder = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAAAAADhZOFXAAAADElEQVR42mNgoA4AAABIAAEQRe/SAAAAAElFTkSuQmCC");
+
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
             this.width = width;
@@ -249,17 +252,20 @@ namespace UnityEngine
             get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); }
         }
 
+        /// <summary>As in the engine, a download that failed or is no image gives the placeholder.</summary>
         public Texture2D texture
         {
-            get { return error == null ? Texture2D.FromPng(bytes) : null; }
+            get { return Texture2D.FromPng(Image()); }
         }
 
         public void LoadImageIntoTexture(Texture2D tex)
         {
-            if (Texture2D.FromPng(bytes) != null)
-            {
-                tex.Load(bytes);
-            }
+            tex.Load(Image());
+        }
+
+        private byte[] Image()
+        {
+            return error == null && Texture2D.FromPng(bytes) != null ? bytes : Texture2D.placeholder;
         }
 
         public void Dispose()
