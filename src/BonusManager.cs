@@ -52,7 +52,6 @@ public class BonusManager : MonoBehaviour
     /// How many bonuses player collected and waits for next round
     /// </summary>
     public int waitBonusCount;
-    private int lastRoundCnt;
 
     private void Awake()
     {
@@ -96,9 +95,6 @@ public class BonusManager : MonoBehaviour
         // All bonuses on the board move down together by one row step, box width plus padding.
         StartCoroutine(SlideAll(BoxGroupScript.instance.realWidth + BoxGroupScript.instance.realPadding));
         bonusCount += rnd.bonus;
-        // Remembers this round's count so ReleaseReward can keep the newest entries at the list
-        // tail.
-        lastRoundCnt = rnd.bonus;
     }
 
     /// <summary>
@@ -169,11 +165,15 @@ public class BonusManager : MonoBehaviour
     /// </summary>
     public void ReleaseReward()
     {
-        for(int i = 0; i < bonuses.Count - lastRoundCnt; i++)
+        for(int i = 0; i < bonuses.Count; i++)
         {
-            Destroy(bonuses[i]);
-            bonusCount--;
+            if (!tmp.Contains(bonuses[i]))
+            {
+                Destroy(bonuses[i]);
+                bonusCount--;
+            }
         }
+        tmp.RemoveAll(bonus => !bonuses.Contains(bonus));
         bonuses = tmp;
     }
 
@@ -196,7 +196,6 @@ public class BonusManager : MonoBehaviour
             RestoreBonus(bonuses[i]);
         }
         bonusCount = bonuses.Length;
-        lastRoundCnt = tmp.Count;
     }
 
     public void RestoreBonus(Bonus b)

@@ -12,7 +12,6 @@ public class BoxesManager : MonoBehaviour
 	public static int MAX_IN_ROW = 7; // width
 
 	public static float PADDING_TRACE_VAL = 5f;
-	int lastRoundCnt;
 
 	public static BoxesManager instance;
 	private List<GameObject> boxes;
@@ -65,7 +64,6 @@ public class BoxesManager : MonoBehaviour
 		StartCoroutine(SlideAll(BoxGroupScript.instance.realWidth + BoxGroupScript.instance.realPadding));
 
 		boxesCount += r.count;
-		lastRoundCnt = r.count;
 		return finalPlace.excludes;
 	}
 
@@ -130,7 +128,6 @@ public class BoxesManager : MonoBehaviour
 			RestoreBox(boxes[i]);
 		}
 		boxesCount = boxes.Length;
-		lastRoundCnt = tmp.Count;
 	}
 
 	public void RestoreBox(Box b)
@@ -180,13 +177,16 @@ public class BoxesManager : MonoBehaviour
 
 	public void ReleaseReward()
 	{
-		// New boxes are appended last, so this destroys everything except the newest row, then
-		// keeps only that row.
-		for (int i = 0; i < boxes.Count - lastRoundCnt; i++)
+		// Destroys everything except the newest row, then keeps only what is left of that row.
+		for (int i = 0; i < boxes.Count; i++)
 		{
-			Destroy(boxes[i]);
-			boxesCount--;
+			if (!tmp.Contains(boxes[i]))
+			{
+				Destroy(boxes[i]);
+				boxesCount--;
+			}
 		}
+		tmp.RemoveAll(box => !boxes.Contains(box));
 		boxes = tmp;
 	}
 

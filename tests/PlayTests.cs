@@ -182,6 +182,20 @@ public class PlayTests : Play
     }
 
     [Fact]
+    public void ContinueKeepsWhatIsLeftOfTheNewestRow()
+    {
+        SaveLevel(30, 8, new[] { new BonusManager.Bonus(67.5f, 2), new BonusManager.Bonus(135, 1), new BonusManager.Bonus(-135, 1) }, new BoxesManager.Box(0, 1, 31), new BoxesManager.Box(67.5f, 1, 5));
+        Start();
+        BoxesManager.instance.BoxDie(Boxes().Single(b => b.GetBox().x == 0).gameObject, 31);
+        BonusManager.instance.BonusCatch(Game.Live<BonusScript>().Single(b => b.GetBonus().x == 135).gameObject);
+        game.Send("ContinueManager", "Continue", null);
+        game.Frames(0.1f);
+        Assert.Equal(67.5f, Assert.Single(Boxes()).GetBox().x);
+        Assert.Equal(67.5f, Assert.Single(BoxesManager.instance.GetBoxes()).x);
+        Assert.Equal(-135, Assert.Single(BonusManager.instance.GetBonuses()).x);
+    }
+
+    [Fact]
     public void ContinueTimerRunningOutEndsTheGame()
     {
         Start();
