@@ -71,6 +71,7 @@ public class ModalController : MonoBehaviour
 		toastModal.SetActive (true);
 		toastModal.GetComponent<ToastScript> ().Show (msg);
 
+		StopCoroutine ("DelayedHideToast");
 		StartCoroutine ("DelayedHideToast");
 	}
 

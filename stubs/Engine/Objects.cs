@@ -207,12 +207,21 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName)
         {
             MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
+            Coroutine c = StartCoroutine((IEnumerator)m.Invoke(this, null));
+            c.name = methodName;
+            return c;
+        }
+
+        /// <summary>Ends the coroutines this script started by that name.</summary>
+        public void StopCoroutine(string methodName)
+        {
+            Host.coroutines.ForEach(c => c.done |= c.owner == this && c.name == methodName);
         }
     }
 
     public sealed class Coroutine
     {
+        internal string name;
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal float until;
