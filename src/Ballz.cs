@@ -155,12 +155,16 @@ public class Ballz : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the frame rate as 1/smoothDeltaTime, e.g. 0.0167 s gives 59 after truncation.
+    /// Shows the frame rate as 1/smoothDeltaTime, e.g. 0.0167 s gives 59 after truncation; a
+    /// paused frame, whose scaled time is 0, keeps the last one.
     /// </summary>
     private void OnGUI()
     {
         //Show the current framerate
-        fps.text = ((int)(1/Time.smoothDeltaTime)).ToString();
+        if (Time.smoothDeltaTime > 0)
+        {
+            fps.text = ((int)(1/Time.smoothDeltaTime)).ToString();
+        }
     }
 
     public bool GetPause()
