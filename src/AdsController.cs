@@ -213,8 +213,8 @@ public class AdsController : MonoBehaviour {
             try {
                 adResponse = JsonUtility.FromJson<AdResponse>(www.text);
             }
-            catch (Exception) {
-
+            catch (Exception e) {
+                Debug.Log(e.Message);
             }
 
 
