@@ -92,10 +92,8 @@ public class AdsController : MonoBehaviour {
         if (File.Exists(Application.persistentDataPath + "/adInfo.dat")) {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.OpenRead(Application.persistentDataPath + "/adInfo.dat");
-            AdInfo adInfo = (AdInfo)bf.Deserialize(file);
+            ai = (AdInfo)bf.Deserialize(file);
             file.Close();
-
-            ai = (AdInfo)adInfo;
         }
         else {
             ai = new AdInfo();
@@ -158,8 +156,7 @@ public class AdsController : MonoBehaviour {
     }
 
     private int getPlatform() {
-        int platform = ANDROID;
-        return platform;
+        return ANDROID;
     }
 
     public bool IsAdAvailable() {

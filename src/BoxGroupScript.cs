@@ -97,11 +97,9 @@ public class BoxGroupScript : MonoBehaviour
     /// </summary>
     private void SetDeadLine()
     {
-        float boxWidth = realWidth;
-        float realPadding = this.realPadding;
         float height = WORLD_HEIGHT * 2 - (TOP_BAR_HEIGHT + BOTTOM_BAR_HEIGHT + instance.realWidth);
-        int cntRows = (int)(height / (boxWidth + realPadding));
-        float gap = height - cntRows * (boxWidth + realPadding) + BOTTOM_BAR_HEIGHT;
+        int cntRows = (int)(height / (realWidth + realPadding));
+        float gap = height - cntRows * (realWidth + realPadding) + BOTTOM_BAR_HEIGHT;
         float shiftedY = bottomBound.GetComponent<BottomBoundScript>().SetBar(gap);
         // The ball launch row and skill buttons sit on the bar top.
         GameObject.Find("BallGroup").transform.position = new Vector3(0, shiftedY, 0);
@@ -111,17 +109,15 @@ public class BoxGroupScript : MonoBehaviour
     public float getBoxWidth()
     {
         // With 7 per row and padding value 0 this is 240/8 = 30.
-        float boxSize = WORLD_WIDTH / (BoxesManager.MAX_IN_ROW + 1) +
-                        PADDING_TRACE_VAL;
-        return boxSize;
+        return WORLD_WIDTH / (BoxesManager.MAX_IN_ROW + 1) +
+               PADDING_TRACE_VAL;
     }
 
     public float getPadding()
     {
         // For example, 30/8 - 0 = 3.75.
-        float paddingSize = getBoxWidth() / (BoxesManager.MAX_IN_ROW + 1) -
-                            PADDING_TRACE_VAL;
-        return paddingSize;
+        return getBoxWidth() / (BoxesManager.MAX_IN_ROW + 1) -
+               PADDING_TRACE_VAL;
     }
     // Update is called once per frame
     void Update()

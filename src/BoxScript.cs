@@ -21,8 +21,7 @@ public class BoxScript : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        Transform ch1 = transform.GetChild(0).GetChild(0);
-        healthText = ch1.gameObject.GetComponent<Text>();
+        healthText = transform.GetChild(0).GetChild(0).GetComponent<Text>();
         sr = gameObject.GetComponent<SpriteRenderer>();
         beforeColor = string.Empty;
     }

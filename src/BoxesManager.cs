@@ -49,7 +49,7 @@ public class BoxesManager : MonoBehaviour
 
 		for (int i = 0; i < r.count; i++)
 		{
-			var temp = (GameObject)Instantiate(boxMain);
+			var temp = Instantiate(boxMain);
 			temp.SetActive(true);
 			temp.GetComponent<BoxScript>().Health = r.health[i];
 
@@ -132,7 +132,7 @@ public class BoxesManager : MonoBehaviour
 
 	public void RestoreBox(Box b)
 	{
-		var temp = (GameObject)Instantiate(boxMain);
+		var temp = Instantiate(boxMain);
 		temp.SetActive(true);
 		Debug.Log("b.row = " + b.row);
 		temp.GetComponent<BoxScript>().Health = b.health;

@@ -64,8 +64,7 @@ public class GameController : MonoBehaviour {
         if (File.Exists(Application.persistentDataPath + "/gameInfo.dat")) {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.OpenRead(Application.persistentDataPath + "/gameInfo.dat");
-            object gameInfo = bf.Deserialize(file);
-            gi = (GameInfo)gameInfo;
+            gi = (GameInfo)bf.Deserialize(file);
 
 
             if (gi.code != giCode) {
@@ -207,7 +206,6 @@ public class GameController : MonoBehaviour {
         double million = Math.Floor((double)(val / 1000000));
         double milliards = Math.Floor((double)(val / 1000000000));
 
-        string formattedValue = milliards >= 1 ? milliards + "B" : million >= 1 ? million + "M" : total >= 1 ? total + "K" : val.ToString();
-        return formattedValue;
+        return milliards >= 1 ? milliards + "B" : million >= 1 ? million + "M" : total >= 1 ? total + "K" : val.ToString();
     }
 }

@@ -128,10 +128,7 @@ public class StateManager : MonoBehaviour
 
 		public State OldDiff(State s)
 		{
-			var state = this;
-
-			return state;
-
+			return this;
 		}
 	}
 }
