@@ -35,8 +35,8 @@ public class BottomBoundScript : MonoBehaviour
         float ver = -BoxGroupScript.WORLD_HEIGHT + height / 2;
         topY = -BoxGroupScript.WORLD_HEIGHT + height;
         Vector3[] vect = new Vector3[2];
-        vect[0] = new Vector3(-240, ver, 1);
-        vect[1] = new Vector3(240, ver, 1);
+        vect[0] = new Vector3(-BoxGroupScript.WORLD_WIDTH, ver, 1);
+        vect[1] = new Vector3(BoxGroupScript.WORLD_WIDTH, ver, 1);
         lr.SetPositions(vect);
         // Line width equals the bar height, so the line fills the whole bar.
         lr.widthMultiplier = height;
