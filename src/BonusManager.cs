@@ -37,7 +37,7 @@ public class BonusManager : MonoBehaviour
     /// <summary>
     /// Bonuses spawned in the latest round. ReleaseReward keeps only these.
     /// </summary>
-    private List<GameObject> tmp;
+    private List<GameObject> newestRow;
     /// <summary>
     /// Bonuses hit this shot that are waiting to fly to the ball.
     /// </summary>
@@ -77,7 +77,7 @@ public class BonusManager : MonoBehaviour
     {
         // waitBonusCount restarts at 0 each round, so callers must read it before the next round
         // is added.
-        tmp = new List<GameObject>();
+        newestRow = new List<GameObject>();
         waitBonusCount = 0;
         // Columns already used by new boxes are excluded, so a bonus never shares a slot with a
         // box.
@@ -90,7 +90,7 @@ public class BonusManager : MonoBehaviour
             bonus.SetActive(true);
             bonus.transform.position = new Vector3(-BoxGroupScript.WORLD_WIDTH + place.places[i], height, 1);
             bonuses.Add(bonus);
-            tmp.Add(bonus);
+            newestRow.Add(bonus);
         }
         // All bonuses on the board move down together by one row step, box width plus padding.
         StartCoroutine(SlideAll(BoxGroupScript.instance.realWidth + BoxGroupScript.instance.realPadding));
@@ -167,14 +167,14 @@ public class BonusManager : MonoBehaviour
     {
         for(int i = 0; i < bonuses.Count; i++)
         {
-            if (!tmp.Contains(bonuses[i]))
+            if (!newestRow.Contains(bonuses[i]))
             {
                 Destroy(bonuses[i]);
                 bonusCount--;
             }
         }
-        tmp.RemoveAll(bonus => !bonuses.Contains(bonus));
-        bonuses = tmp;
+        newestRow.RemoveAll(bonus => !bonuses.Contains(bonus));
+        bonuses = newestRow;
     }
 
     /// <summary>
@@ -190,7 +190,7 @@ public class BonusManager : MonoBehaviour
     /// </summary>
     public void Restore(Bonus[] bonuses)
     {
-        tmp = new List<GameObject>();
+        newestRow = new List<GameObject>();
         for(int i = 0; i < bonuses.Length; i++)
         {
             RestoreBonus(bonuses[i]);
@@ -210,7 +210,7 @@ public class BonusManager : MonoBehaviour
         // Row 1 is the newest row, which ReleaseReward keeps.
         if (b.row == 1)
         {
-            tmp.Add(bonus);
+            newestRow.Add(bonus);
         }
     }
 

@@ -15,7 +15,7 @@ public class BoxesManager : MonoBehaviour
 
 	public static BoxesManager instance;
 	private List<GameObject> boxes;
-	private List<GameObject> tmp;
+	private List<GameObject> newestRow;
 
 	int totalHealth;
 
@@ -37,7 +37,7 @@ public class BoxesManager : MonoBehaviour
 
 	public List<int> AddBoxes(RoundManager.Round r)
 	{
-		tmp = new List<GameObject>();
+		newestRow = new List<GameObject>();
 
 		// Columns are distinct per row; the returned excludes list tells the caller which columns
 		// the new boxes took.
@@ -56,7 +56,7 @@ public class BoxesManager : MonoBehaviour
 			temp.transform.position = new Vector3(-BoxGroupScript.WORLD_WIDTH + finalPlace.places[i], height, 1);
 
 			boxes.Add(temp);
-			tmp.Add(temp);
+			newestRow.Add(temp);
 		}
 
 		// Every box on the field, old and new, slides down by one row step (box width plus
@@ -122,7 +122,7 @@ public class BoxesManager : MonoBehaviour
 
 	public void Restore(Box[] boxes)
 	{
-		tmp = new List<GameObject>();
+		newestRow = new List<GameObject>();
 		for (int i = 0; i < boxes.Length; i++)
 		{
 			RestoreBox(boxes[i]);
@@ -150,7 +150,7 @@ public class BoxesManager : MonoBehaviour
 		// Row 1 is the newest row, which ReleaseReward keeps.
 		if (b.row == 1)
 		{
-			tmp.Add(temp);
+			newestRow.Add(temp);
 		}
 	}
 
@@ -180,14 +180,14 @@ public class BoxesManager : MonoBehaviour
 		// Destroys everything except the newest row, then keeps only what is left of that row.
 		for (int i = 0; i < boxes.Count; i++)
 		{
-			if (!tmp.Contains(boxes[i]))
+			if (!newestRow.Contains(boxes[i]))
 			{
 				Destroy(boxes[i]);
 				boxesCount--;
 			}
 		}
-		tmp.RemoveAll(box => !boxes.Contains(box));
-		boxes = tmp;
+		newestRow.RemoveAll(box => !boxes.Contains(box));
+		boxes = newestRow;
 	}
 
 	public bool IsStrike()
