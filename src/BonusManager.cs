@@ -271,10 +271,10 @@ public class BonusManager : MonoBehaviour
         /// Row is stored as float but is always set from an int row.
         /// </summary>
         public float row;
-        public Bonus(float _x, float _y)
+        public Bonus(float _x, float _row)
         {
             x = _x;
-            row = _y;
+            row = _row;
         }
     }
 }

@@ -49,14 +49,14 @@ public class BoxesManager : MonoBehaviour
 
 		for (int i = 0; i < r.count; i++)
 		{
-			var temp = Instantiate(boxMain);
-			temp.SetActive(true);
-			temp.GetComponent<BoxScript>().Health = r.health[i];
+			var box = Instantiate(boxMain);
+			box.SetActive(true);
+			box.GetComponent<BoxScript>().Health = r.health[i];
 
-			temp.transform.position = new Vector3(-BoxGroupScript.WORLD_WIDTH + finalPlace.places[i], height, 1);
+			box.transform.position = new Vector3(-BoxGroupScript.WORLD_WIDTH + finalPlace.places[i], height, 1);
 
-			boxes.Add(temp);
-			newestRow.Add(temp);
+			boxes.Add(box);
+			newestRow.Add(box);
 		}
 
 		// Every box on the field, old and new, slides down by one row step (box width plus
@@ -132,10 +132,10 @@ public class BoxesManager : MonoBehaviour
 
 	public void RestoreBox(Box b)
 	{
-		var temp = Instantiate(boxMain);
-		temp.SetActive(true);
+		var box = Instantiate(boxMain);
+		box.SetActive(true);
 		Debug.Log("b.row = " + b.row);
-		temp.GetComponent<BoxScript>().Health = b.health;
+		box.GetComponent<BoxScript>().Health = b.health;
 
 		float height = BoxGroupScript.WORLD_HEIGHT + BoxGroupScript.instance.realWidth / 2 - (BoxGroupScript.instance.realWidth + BoxGroupScript.TOP_BAR_HEIGHT);
 
@@ -143,14 +143,14 @@ public class BoxesManager : MonoBehaviour
 		// the top row.
 		float step = (BoxGroupScript.instance.realWidth + BoxGroupScript.instance.realPadding) * b.row;
 
-		temp.transform.position = new Vector3(b.x, height - step, 1);
+		box.transform.position = new Vector3(b.x, height - step, 1);
 
-		temp.GetComponent<BoxScript>().SetRow((int)b.row);
-		boxes.Add(temp);
+		box.GetComponent<BoxScript>().SetRow((int)b.row);
+		boxes.Add(box);
 		// Row 1 is the newest row, which ReleaseReward keeps.
 		if (b.row == 1)
 		{
-			newestRow.Add(temp);
+			newestRow.Add(box);
 		}
 	}
 
@@ -213,10 +213,10 @@ public class BoxesManager : MonoBehaviour
 		public float row;
 		public int health;
 
-		public Box(float _x, float _y, int _health)
+		public Box(float _x, float _row, int _health)
 		{
 			x = _x;
-			row = _y;
+			row = _row;
 			health = _health;
 		}
 	}

@@ -202,10 +202,10 @@ public class GameController : MonoBehaviour {
     }
 
     public static string GetShortScore(int val) {
-        double total = Math.Floor((double)(val / 1000));
+        double thousand = Math.Floor((double)(val / 1000));
         double million = Math.Floor((double)(val / 1000000));
         double milliards = Math.Floor((double)(val / 1000000000));
 
-        return milliards >= 1 ? milliards + "B" : million >= 1 ? million + "M" : total >= 1 ? total + "K" : val.ToString();
+        return milliards >= 1 ? milliards + "B" : million >= 1 ? million + "M" : thousand >= 1 ? thousand + "K" : val.ToString();
     }
 }

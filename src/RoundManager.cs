@@ -91,7 +91,7 @@ public class RoundManager : MonoBehaviour
 		}
 
 		var health = new List<int>();
-		feelHealth(health, count, hasDouble, hasDoubleDouble);
+		fillHealth(health, count, hasDouble, hasDoubleDouble);
 		// Next(1, maxBonus) excludes maxBonus, so with maxBonus 2 the bonus is always 1.
 		var bonus = r.Next(0, 100) <= balance.bonusPercent ? r.Next(1, balance.maxBonus) : 0;
 
@@ -178,7 +178,7 @@ public class RoundManager : MonoBehaviour
 		updateScores(currentRound);
 	}
 
-	private void feelHealth(List<int> health, int count, bool hasDouble, bool hasDoubleDouble)
+	private void fillHealth(List<int> health, int count, bool hasDouble, bool hasDoubleDouble)
 	{
 		for (int i = 0; i < count; i++)
 		{
