@@ -71,9 +71,9 @@ public class RoundManager : MonoBehaviour
 		// roll is 0..99 and "<=" is used, so maxPercent 55 gives a 56% chance.
 		int maxCount = r.Next(0, 100) <= balance.maxPercent ? BoxesManager.MAX_IN_ROW - 2 : minCount + 2;
 		bool isMax = maxCount == BoxesManager.MAX_IN_ROW - 2;
-		bool hasDouble = r.Next(0, 100) <= balance.doublePercent ? true : false;
+		bool hasDouble = r.Next(0, 100) <= balance.doublePercent;
 		int count = r.Next(minCount, maxCount);
-		bool hasDoubleDouble = r.Next(0, 100) <= balance.doubleDoublePercent ? true : false;
+		bool hasDoubleDouble = r.Next(0, 100) <= balance.doubleDoublePercent;
 
 		// A double box stands in for two boxes, so count drops by one. A second double costs one
 		// more box, and only when count is at least 5.
